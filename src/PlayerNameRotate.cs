@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PlayerNameRotate : MonoBehaviour
+{
+    void Update()
+    {
+        transform.rotation = GameObject.FindWithTag("MainCamera").transform.rotation;
+    }
+}
