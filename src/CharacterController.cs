@@ -225,7 +225,7 @@ public class CharacterController : MonoBehaviour
         {
             CharacterController attackedCharacter = attackedObject.gameObject.GetComponent<CharacterController>();
 
-            if (!attackedCharacter.isPlayer || !isPlayer)
+            if ((!attackedCharacter.isPlayer || !isPlayer) && !attackedCharacter.isDead)
                 attackedCharacter.photonView.RPC("DoDead", PhotonTargets.All);
         }
     }

@@ -3,19 +3,19 @@ using UnityEngine;
 public class RightHandController : MonoBehaviour
 {
     /// <summary>
-    /// Resolved in Start; a trigger event before Start has run finds it null.
+    /// Resolved in Awake, so a trigger event before Start finds it.
     /// </summary>
     private CharacterController parent;
 
-    // Start is called before the first frame update
-    void Start()
+    // Awake is called when the object is created
+    void Awake()
     {
         // Get the parent script
         parent = GetComponentInParent<CharacterController>();
     }
 
     /// <summary>
-    /// Runs on every physics step while the overlap lasts, so one touch reaches OnHit many times.
+    /// Runs on every physics step while the overlap lasts; OnHit kills only a character that isn't dead yet.
     /// </summary>
     private void OnTriggerStay(Collider other)
     {

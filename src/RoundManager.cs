@@ -15,6 +15,7 @@ public class RoundManager : MonoBehaviour
         startCountDown, // you don't need it. just to make more robust 
         playing,
         scoreTable,
+        end,
     }
 
     [SerializeField] PhotonView photonView;

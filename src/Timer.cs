@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-public class Timer : PunBehaviour
+public class Timer : Photon.PunBehaviour
 {
     public enum ExcuteFunctionNames{startRound, roundCountDown};
     

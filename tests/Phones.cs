@@ -1,0 +1,62 @@
+// Drives devices through the example host, as the players would, and reads what their screens print.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+public class Phones : IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "phones-" + Guid.NewGuid().ToString("N"));
+    public readonly List<string> Lines = new List<string>();
+    public readonly Host Host;
+
+    public Phones(params string[] names)
+    {
+        Host = new Host(folder, Lines.Add);
+        foreach (string name in names)
+        {
+            Host.Start(name);
+        }
+    }
+
+    public string DatabaseFile => Path.Combine(folder, "database.json");
+
+    public void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Host.Run(command);
+        }
+    }
+
+    // what the commands printed from now on
+    public string Output(params string[] commands)
+    {
+        int from = Lines.Count;
+        Run(commands);
+        return string.Join("\n", Lines.Skip(from));
+    }
+
+    public string Screen(string name)
+    {
+        return string.Join("\n", Output(name + " screen").Split('\n').Where(l => l.StartsWith(name + "   ")));
+    }
+
+    // a new player signs up and joins a channel
+    public void SignUp(string name)
+    {
+        Run("wait 1", name + " type PlayerName " + name, name + " click Sign Up", "wait 1");
+    }
+
+    public static float[] Vector(string text)
+    {
+        return Regex.Match(text, @"\(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Groups.Values.Skip(1).Select(g => float.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(folder, true);
+    }
+}
