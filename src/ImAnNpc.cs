@@ -71,11 +71,13 @@ public class ImAnNpc : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             FindObjectOfType<GameInterfaceController>().ShowError("Not connected to internet.");
+            yield break;
         }
 
         yield return firebaseController.Auth(); // login-in to firebase
 
         yield return CheckApplicationState(); // check if app has some problems
+        if (FindObjectOfType<GameInterfaceController>().GetCurrentInterface() == "Error") yield break;
 
         FindObjectOfType<AdmobManager>().AdmobStart(); // initialize Google mobile ad
 

@@ -12,8 +12,20 @@ public class Phones : IDisposable
     public readonly List<string> Lines = new List<string>();
     public readonly Host Host;
 
-    public Phones(params string[] names)
+    public Phones(params string[] names) : this(null, names)
     {
+    }
+
+    // with the database as given
+    public static Phones With(string database, params string[] names) => new Phones(database, names);
+
+    Phones(string database, string[] names)
+    {
+        if (database != null)
+        {
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(DatabaseFile, database);
+        }
         Host = new Host(folder, Lines.Add);
         foreach (string name in names)
         {
