@@ -1,0 +1,38 @@
+using Xunit;
+
+public class ChannelTests
+{
+    [Fact]
+    public void PrivateChannelBringsTwoPlayersTogetherAndBackLeadsToMain()
+    {
+        using var phones = new Phones("alice", "bob", "carol");
+        phones.SignUp("alice");
+        phones.SignUp("bob");
+        phones.SignUp("carol");
+        phones.Run("alice click Private Channel", "alice type ChannelName den", "alice click Join", "wait 0.5");
+        Assert.Contains("text Game Message: Joined den channel succesful.", phones.Screen("alice"));
+        phones.Run("bob click Private Channel", "bob type ChannelName den", "bob click Join", "wait 0.5");
+
+        // carol stays in the public room: only the two in den start a match
+        phones.Run("alice click Ready", "carol click Ready", "wait 0.5", "bob click Ready", "wait 0.5");
+        Assert.Contains("text Game Message: Match startest in..", phones.Screen("alice"));
+        Assert.Contains("text Game Message: Wait for player..", phones.Screen("carol"));
+
+        phones.Run("carol click Private Channel", "carol click Back");
+        Assert.Contains("button Ready", phones.Screen("carol"));
+    }
+
+    [Fact]
+    public void RandomChannelLeavesAndJoinsAVisibleRoom()
+    {
+        using var phones = new Phones("alice", "bob");
+        phones.SignUp("alice");
+        phones.SignUp("bob");
+        string output = phones.Output("bob click Random Channel", "wait 0.5", "bob screen");
+        Assert.Contains("bob   text Game Message: Joined channel succesful.", output);
+
+        // back in alice's room
+        phones.Run("alice click Ready", "bob click Ready", "wait 0.5");
+        Assert.Contains("text Game Message: Match startest in..", phones.Screen("alice"));
+    }
+}

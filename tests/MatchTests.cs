@@ -1,0 +1,69 @@
+using System.Linq;
+using Xunit;
+
+public class MatchTests
+{
+    static Phones Room(params string[] names)
+    {
+        var phones = new Phones(names);
+        foreach (string name in names)
+        {
+            phones.SignUp(name);
+        }
+        return phones;
+    }
+
+    [Fact]
+    public void TwoReadyCountDownAndACancelStopsItForAll()
+    {
+        using Phones phones = Room("alice", "bob");
+        phones.Run("alice click Ready", "wait 0.5");
+        Assert.Contains("text Game Message: Wait for player..", phones.Screen("alice"));
+
+        phones.Run("bob click Ready", "wait 2.5");
+        foreach (string name in new[] { "alice", "bob" })
+        {
+            string screen = phones.Screen(name);
+            Assert.Contains("text Game Message: Match startest in..", screen);
+            Assert.Contains("text Timer Text: 8", screen);
+        }
+
+        phones.Run("alice click Ready", "wait 0.5");
+        string bob = phones.Screen("bob");
+        Assert.Contains("text Game Message: Canceled start game by another player", bob);
+        Assert.Contains("button Ready: Ready", bob);
+        Assert.Contains("button Inventory: Inventory\n", bob);
+        Assert.DoesNotContain("Timer Text", bob);
+    }
+
+    [Fact]
+    public void RoundStartsWithCharactersForReadyPlayersAndSpectatorsWatch()
+    {
+        using Phones phones = Room("alice", "bob", "carol");
+        phones.Run("alice click Ready", "bob click Ready", "wait 10.5");
+        string alice = phones.Screen("alice");
+        Assert.Contains("text Alive: Alive : 2", alice);
+        Assert.Contains("text Round Time: 03 : 00", alice);
+        Assert.Contains("button Attack", alice);
+        Assert.Single(alice.Split('\n'), line => line.Contains("followed"));
+
+        // carol, not ready, watches one of the players; every phone has the same characters
+        phones.Run("wait 1");
+        string carol = phones.Screen("carol");
+        Assert.Contains("button Another Player", carol);
+        Assert.Contains("followed", carol);
+        int count = carol.Split('\n').Count(line => line.Contains("character "));
+        Assert.InRange(count, 20, 42);
+        Assert.Equal(count, phones.Screen("alice").Split('\n').Count(line => line.Contains("character ")));
+    }
+
+    [Fact]
+    public void ReadyPlayerWhoQuitsDuringTheCountdownStopsTheStart()
+    {
+        using Phones phones = Room("alice", "bob");
+        phones.Run("alice click Ready", "bob click Ready", "wait 1", "bob quit", "wait 0.5");
+        Assert.Contains("text Game Message: Canceled start game by another player", phones.Screen("alice"));
+        phones.Run("wait 10");
+        Assert.DoesNotContain("character", phones.Screen("alice"));
+    }
+}
