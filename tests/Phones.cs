@@ -62,6 +62,28 @@ public class Phones : IDisposable
         Run("wait 1", name + " type PlayerName " + name, name + " click Sign Up", "wait 1");
     }
 
+    // the character that the phone's camera follows
+    public float[] Followed(string name)
+    {
+        return Vector(Screen(name).Split('\n').First(l => l.Contains("followed")));
+    }
+
+    // holds the stick toward the target until the character stands before it
+    public void WalkTo(string name, float[] target)
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            float[] at = Followed(name);
+            float dx = target[0] - at[0], dz = target[2] - at[2], distance = MathF.Sqrt(dx * dx + dz * dz);
+            if (distance < 0.7f)
+            {
+                break;
+            }
+            Run(FormattableString.Invariant($"{name} stick {dx / distance} {dz / distance}"), "wait 0.1");
+        }
+        Run(name + " stick 0 0", "wait 0.2");
+    }
+
     public static float[] Vector(string text)
     {
         return Regex.Match(text, @"\(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Groups.Values.Skip(1).Select(g => float.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
