@@ -40,7 +40,7 @@ public class MatchTests
     public void RoundStartsWithCharactersForReadyPlayersAndSpectatorsWatch()
     {
         using Phones phones = Room("alice", "bob", "carol");
-        phones.Run("alice click Ready", "bob click Ready", "wait 10.5");
+        Assert.DoesNotContain("Exception", phones.Output("alice click Ready", "bob click Ready", "wait 10.5"));
         string alice = phones.Screen("alice");
         Assert.Contains("text Alive: Alive : 2", alice);
         Assert.Contains("text Round Time: 03 : 00", alice);
@@ -65,5 +65,28 @@ public class MatchTests
         Assert.Contains("text Game Message: Canceled start game by another player", phones.Screen("alice"));
         phones.Run("wait 10");
         Assert.DoesNotContain("character", phones.Screen("alice"));
+    }
+
+    static string[] Characters(string screen) => screen.Split('\n').Where(line => line.Contains("character ")).ToArray();
+
+    [Fact]
+    public void LateJoinerGetsTheRoundStateAndTheCharacters()
+    {
+        using Phones phones = Room("alice", "bob");
+        phones.Run("alice click Ready", "bob click Ready", "wait 10.5", "start carol");
+        phones.SignUp("carol");
+        string carol = phones.Screen("carol");
+        Assert.Contains("text Game Message: The round has already started. please wait..", carol);
+        Assert.Equal(Characters(phones.Screen("alice")).Length, Characters(carol).Length);
+    }
+
+    [Fact]
+    public void NextPlayerDrivesTheNpcsWhenTheMasterDrops()
+    {
+        using Phones phones = Room("alice", "bob", "carol");
+        phones.Run("alice click Ready", "bob click Ready", "carol click Ready", "wait 10.5", "alice quit", "wait 1");
+        string[] before = Characters(phones.Screen("carol"));
+        phones.Run("wait 3");
+        Assert.True(Characters(phones.Screen("carol")).Except(before).Count() > 10);
     }
 }
