@@ -20,6 +20,13 @@ public class ChannelTests
 
         phones.Run("carol click Private Channel", "carol click Back");
         Assert.Contains("button Ready", phones.Screen("carol"));
+
+        // no points are won in a private channel
+        phones.Run("wait 10", "bob quit", "wait 31");
+        string alice = phones.Screen("alice");
+        Assert.Contains("text Winner Name: alice", alice);
+        Assert.DoesNotContain("Winner Point", alice);
+        Assert.DoesNotContain("5100", System.IO.File.ReadAllText(phones.DatabaseFile));
     }
 
     [Fact]

@@ -43,6 +43,14 @@ public class PlayTests
     }
 
     [Fact]
+    public void CharacterOffTheGroundFallsAndDies()
+    {
+        using Phones phones = Round("alice", "bob");
+        phones.Run("alice stick 1 0", "wait 25");
+        Assert.Contains("text Winner Name: bob", phones.Screen("alice"));
+    }
+
+    [Fact]
     public void RoundClockRunningOutIsADraw()
     {
         using Phones phones = Round("alice", "bob");

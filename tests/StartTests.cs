@@ -25,7 +25,7 @@ public class StartTests
     [InlineData("\"version\": 1.0", "\"version\": 2", "not latest version")]
     public void DatabaseNoticeEndsTheStartOnTheErrorPanel(string seed, string set, string message)
     {
-        using var phones = Phones.With(File.ReadAllText("database.json").Replace(seed, set), "alice");
+        using var phones = Phones.With(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "database.json")).Replace(seed, set), "alice");
         phones.Run("wait 2");
         string screen = phones.Screen("alice");
         Assert.Contains("text Error Message: " + message, screen);
