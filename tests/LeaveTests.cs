@@ -4,24 +4,12 @@ using Xunit;
 
 public class LeaveTests
 {
-    static Phones Round(params string[] names)
-    {
-        var phones = new Phones(names);
-        foreach (string name in names)
-        {
-            phones.SignUp(name);
-        }
-        phones.Run(names.Select(name => name + " click Ready").ToArray());
-        phones.Run("wait 10.5");
-        return phones;
-    }
-
     static string Alice(Phones phones) => File.ReadAllText(phones.DatabaseFile).Split("alice")[1];
 
     [Fact]
     public void QuitEndsTheRoundForTheLastOneAndTheWinnerWatchesAnAdForPoints()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         phones.Run("bob quit", "wait 31");
         Assert.Contains("text Winner Name: alice", phones.Screen("alice"));
 
@@ -42,7 +30,7 @@ public class LeaveTests
     [Fact]
     public void SkippedAdGivesNothing()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         phones.Run("bob quit", "wait 31", "alice click View Ad", "wait 0.2", "alice skip", "wait 0.5");
         string screen = phones.Screen("alice");
         Assert.DoesNotContain("Reward", screen);
@@ -53,7 +41,7 @@ public class LeaveTests
     [Fact]
     public void DroppedPlayersCharacterKilledLaterCountsThemOut()
     {
-        using Phones phones = Round("alice", "bob", "carol");
+        using Phones phones = Phones.Playing("alice", "bob", "carol");
         float[] carol = phones.Followed("carol");
         phones.Run("carol quit");
         phones.WalkTo("alice", carol);

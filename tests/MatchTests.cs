@@ -3,20 +3,10 @@ using Xunit;
 
 public class MatchTests
 {
-    static Phones Room(params string[] names)
-    {
-        var phones = new Phones(names);
-        foreach (string name in names)
-        {
-            phones.SignUp(name);
-        }
-        return phones;
-    }
-
     [Fact]
     public void TwoReadyCountDownAndACancelStopsItForAll()
     {
-        using Phones phones = Room("alice", "bob");
+        using Phones phones = Phones.SignedUp("alice", "bob");
         phones.Run("alice click Ready", "wait 0.5");
         Assert.Contains("text Game Message: Wait for player..", phones.Screen("alice"));
 
@@ -39,7 +29,7 @@ public class MatchTests
     [Fact]
     public void RoundStartsWithCharactersForReadyPlayersAndSpectatorsWatch()
     {
-        using Phones phones = Room("alice", "bob", "carol");
+        using Phones phones = Phones.SignedUp("alice", "bob", "carol");
         Assert.DoesNotContain("Exception", phones.Output("alice click Ready", "bob click Ready", "wait 10.5"));
         string alice = phones.Screen("alice");
         Assert.Contains("text Alive: Alive : 2", alice);
@@ -60,33 +50,31 @@ public class MatchTests
     [Fact]
     public void ReadyPlayerWhoQuitsDuringTheCountdownStopsTheStart()
     {
-        using Phones phones = Room("alice", "bob");
+        using Phones phones = Phones.SignedUp("alice", "bob");
         phones.Run("alice click Ready", "bob click Ready", "wait 1", "bob quit", "wait 0.5");
         Assert.Contains("text Game Message: Canceled start game by another player", phones.Screen("alice"));
         phones.Run("wait 10");
         Assert.DoesNotContain("character", phones.Screen("alice"));
     }
 
-    static string[] Characters(string screen) => screen.Split('\n').Where(line => line.Contains("character ")).ToArray();
-
     [Fact]
     public void LateJoinerGetsTheRoundStateAndTheCharacters()
     {
-        using Phones phones = Room("alice", "bob");
-        phones.Run("alice click Ready", "bob click Ready", "wait 10.5", "start carol");
+        using Phones phones = Phones.Playing("alice", "bob");
+        phones.Run("start carol");
         phones.SignUp("carol");
         string carol = phones.Screen("carol");
         Assert.Contains("text Game Message: The round has already started. please wait..", carol);
-        Assert.Equal(Characters(phones.Screen("alice")).Length, Characters(carol).Length);
+        Assert.Equal(Phones.Characters(phones.Screen("alice")).Length, Phones.Characters(carol).Length);
     }
 
     [Fact]
     public void NextPlayerDrivesTheNpcsWhenTheMasterDrops()
     {
-        using Phones phones = Room("alice", "bob", "carol");
-        phones.Run("alice click Ready", "bob click Ready", "carol click Ready", "wait 10.5", "alice quit", "wait 1");
-        string[] before = Characters(phones.Screen("carol"));
+        using Phones phones = Phones.Playing("alice", "bob", "carol");
+        phones.Run("alice quit", "wait 1");
+        string[] before = Phones.Characters(phones.Screen("carol"));
         phones.Run("wait 3");
-        Assert.True(Characters(phones.Screen("carol")).Except(before).Count() > 10);
+        Assert.True(Phones.Characters(phones.Screen("carol")).Except(before).Count() > 10);
     }
 }

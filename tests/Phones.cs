@@ -62,6 +62,28 @@ public class Phones : IDisposable
         Run("wait 1", name + " type PlayerName " + name, name + " click Sign Up", "wait 1");
     }
 
+    // new players, signed up, in one room
+    public static Phones SignedUp(params string[] names)
+    {
+        var phones = new Phones(names);
+        foreach (string name in names)
+        {
+            phones.SignUp(name);
+        }
+        return phones;
+    }
+
+    // new players, all ready, in a round that has just started
+    public static Phones Playing(params string[] names)
+    {
+        Phones phones = SignedUp(names);
+        phones.Run(names.Select(name => name + " click Ready").ToArray());
+        phones.Run("wait 10.5");
+        return phones;
+    }
+
+    public static string[] Characters(string screen) => screen.Split('\n').Where(line => line.Contains("character ")).ToArray();
+
     // the character that the phone's camera follows
     public float[] Followed(string name)
     {

@@ -4,22 +4,10 @@ using Xunit;
 
 public class PlayTests
 {
-    static Phones Round(params string[] names)
-    {
-        var phones = new Phones(names);
-        foreach (string name in names)
-        {
-            phones.SignUp(name);
-        }
-        phones.Run(names.Select(name => name + " click Ready").ToArray());
-        phones.Run("wait 10.5");
-        return phones;
-    }
-
     [Fact]
     public void SwingKillsTheTouchedPlayerAndTheLastOneStandingWins()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         phones.WalkTo("alice", phones.Followed("bob"));
         string output = phones.Output("alice click Attack", "wait 0.5");
         Assert.Contains("alice sound Swing", output);
@@ -45,7 +33,7 @@ public class PlayTests
     [Fact]
     public void CharacterOffTheGroundFallsAndDies()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         phones.Run("alice stick 1 0", "wait 25");
         Assert.Contains("text Winner Name: bob", phones.Screen("alice"));
     }
@@ -53,7 +41,7 @@ public class PlayTests
     [Fact]
     public void RoundClockRunningOutIsADraw()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         phones.Run("wait 181");
         Assert.Contains("text Winner Name: Draw game", phones.Screen("bob"));
     }
@@ -61,7 +49,7 @@ public class PlayTests
     [Fact]
     public void KilledPlayerWatchesFromTheLobbyAndSwitchesTheWatchedPlayer()
     {
-        using Phones phones = Round("alice", "bob", "carol");
+        using Phones phones = Phones.Playing("alice", "bob", "carol");
         float[] alice = phones.Followed("alice"), carol = phones.Followed("carol");
         phones.WalkTo("bob", alice);
         phones.Run("bob stick 0 0", "wait 1", "bob click Attack", "wait 1.5");
@@ -75,7 +63,7 @@ public class PlayTests
     [Fact]
     public void StickMovesTheCharacterForEveryoneAndTheCameraFollowsAndTurns()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         float[] start = phones.Followed("alice");
         string output = phones.Output("alice stick 0 1", "wait 1", "alice stick 0 0", "wait 0.5");
         Assert.Contains("alice sound Footstep", output);
@@ -93,15 +81,13 @@ public class PlayTests
 
     static float Distance(float[] a, float[] b) => MathF.Abs(a[0] - b[0]) + MathF.Abs(a[2] - b[2]);
 
-    static string[] Characters(string screen) => screen.Split('\n').Where(line => line.Contains("character ")).Select(line => line.Substring(line.IndexOf("at ("))).ToArray();
-
     [Fact]
     public void MasterDrivesTheNpcsAndEveryPhoneSeesThem()
     {
-        using Phones phones = Round("alice", "bob");
-        string[] before = Characters(phones.Screen("bob"));
+        using Phones phones = Phones.Playing("alice", "bob");
+        string[] before = Phones.Characters(phones.Screen("bob"));
         phones.Run("wait 6");
-        string[] alice = Characters(phones.Screen("alice")), bob = Characters(phones.Screen("bob"));
+        string[] alice = Phones.Characters(phones.Screen("alice")), bob = Phones.Characters(phones.Screen("bob"));
         Assert.True(bob.Except(before).Count() > 10);
         Assert.Contains(bob, line => new[] { "Happy", "Wave", "Waiting", "Laughing" }.Any(line.Contains));
         foreach (string line in bob)
@@ -114,12 +100,12 @@ public class PlayTests
     [Fact]
     public void NpcButtonPlaysAnEmoteOnEveryPhone()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         float[] at = phones.Followed("alice");
         phones.Run("alice click NPC", "wait 0.2");
         foreach (string name in new[] { "alice", "bob" })
         {
-            string line = Characters(phones.Screen(name)).OrderBy(l => Distance(Phones.Vector(l), at)).First();
+            string line = Phones.Characters(phones.Screen(name)).OrderBy(l => Distance(Phones.Vector(l), at)).First();
             Assert.Contains(new[] { "Happy", "Wave", "Waiting", "Laughing" }, line.Contains);
         }
     }
@@ -127,7 +113,7 @@ public class PlayTests
     [Fact]
     public void EmojiShowsWithTheSenderOnEveryPhoneForTwoSeconds()
     {
-        using Phones phones = Round("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob");
         Assert.Contains("alice no button Cool", phones.Output("alice click Cool", "wait 1", "alice click Cool"));
         foreach (string name in new[] { "alice", "bob" })
         {
