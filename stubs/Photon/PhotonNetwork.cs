@@ -48,7 +48,12 @@ public static class PhotonNetwork
 
     public static bool ConnectUsingSettings(string gameVersion)
     {
-        return Connect() && Call("lobby") == null;
+        if (!Connect())
+        {
+            return false;
+        }
+        Call("lobby");
+        return true;
     }
 
     public static bool JoinRandomRoom()
@@ -90,7 +95,12 @@ public static class PhotonNetwork
 
     public static bool ReconnectAndRejoin()
     {
-        return lastRoom != null && Connect() && Call("rejoin", lastRoom, player.ID) == null;
+        if (lastRoom == null || !Connect())
+        {
+            return false;
+        }
+        Call("rejoin", lastRoom, player.ID);
+        return true;
     }
 
     // the connection drops; with lost, the phone's network went down under it
