@@ -11,7 +11,7 @@ public class SignUpPanelController : MonoBehaviour
         StartCoroutine(SignUpProccess());
     }
 
-    // 닉네임 중복 확인 후 신규 유저 등록
+    // a free name registers the new player, a taken one is refused
     IEnumerator SignUpProccess()
     {
         FindObjectOfType<GameInterfaceController>().PlayButtonClickedSound();
