@@ -34,7 +34,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Runtime.Active().SelectMany(go => go.components).OfType<T>().FirstOrDefault();
+            return FindObjectsOfType<T>().FirstOrDefault();
         }
 
         public static T Instantiate<T>(T original) where T : Object

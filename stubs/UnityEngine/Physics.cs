@@ -40,7 +40,7 @@ namespace UnityEngine
 
         internal static void Step()
         {
-            List<Collider> colliders = Runtime.Active().SelectMany(go => go.components).OfType<Collider>().ToList();
+            Collider[] colliders = Object.FindObjectsOfType<Collider>();
             foreach (Collider trigger in colliders.Where(c => c.isTrigger))
             {
                 foreach (Collider other in colliders.Where(c => !c.isTrigger && c.transform.root != trigger.transform.root && c.Overlaps(trigger)))

@@ -69,7 +69,7 @@ namespace UnityEngine
                 }
             }
             routines.RemoveAll(r => r.done);
-            foreach (Animator animator in Active().SelectMany(go => go.components).OfType<Animator>().ToList())
+            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
             {
                 animator.Step(Time.deltaTime);
             }
@@ -96,7 +96,7 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Active() => objects.Where(go => go.activeInHierarchy).ToList();
 
-        static List<MonoBehaviour> Behaviours() => Active().SelectMany(go => go.components).OfType<MonoBehaviour>().ToList();
+        static List<MonoBehaviour> Behaviours() => Object.FindObjectsOfType<MonoBehaviour>().ToList();
 
         static void Each(List<MonoBehaviour> behaviours, string method)
         {
