@@ -90,7 +90,7 @@ namespace UnityEngine
         static bool held;
         static float mouseX, mouseY;
 
-        public static bool simulateMouseWithTouches { get; set; }
+        public static bool simulateMouseWithTouches;
 
         public static bool GetMouseButton(int button) => held;
 

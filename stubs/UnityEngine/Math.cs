@@ -43,10 +43,6 @@ namespace UnityEngine
 
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
-        public override bool Equals(object o) => o is Vector3 v && v == this;
-
-        public override int GetHashCode() => (x, y, z).GetHashCode();
-
         public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -161,14 +157,8 @@ namespace UnityEngine
 
     public struct Color
     {
-        public float r, g, b, a;
-
         public Color(float r, float g, float b, float a)
         {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
         }
     }
 }

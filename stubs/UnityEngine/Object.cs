@@ -26,10 +26,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => !Dead(o);
 
-        public override bool Equals(object o) => ReferenceEquals(this, o);
-
-        public override int GetHashCode() => base.GetHashCode();
-
         internal Object Copy() => (Object)MemberwiseClone();
 
         public static T FindObjectOfType<T>() where T : Object
@@ -118,11 +114,7 @@ namespace UnityEngine
 
         public string tag => gameObject.tag;
 
-        public override string name
-        {
-            get => gameObject.name;
-            set => gameObject.name = value;
-        }
+        public override string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
