@@ -109,11 +109,7 @@ namespace Cloud
                         inbox("joinfailed", new object[0]);
                         break;
                     }
-                    me.Inactive = false;
-                    me.Conn = conn;
-                    seats[conn] = (room, me);
-                    Others(room, me, "enter", Player(me));
-                    Joined(room, me);
+                    Seat(conn, room, me);
                     break;
                 case "leave":
                     seats.Remove(conn);
@@ -139,10 +135,7 @@ namespace Cloud
                     break;
                 case "rpc":
                     // target (0 all, 1 others, 2 master client), view id, method, arguments
-                    foreach (Actor x in room.Actors.Where(x => x != me && !x.Inactive && ((int)a[0] != 2 || x.Nr == room.Master)))
-                    {
-                        Send(x, op, a[1], a[2], a[3]);
-                    }
+                    Send(room.Actors.Where(x => x != me && ((int)a[0] != 2 || x.Nr == room.Master)), op, a[1], a[2], a[3]);
                     break;
                 case "inst":
                     // prefab, scene object, position, rotation
@@ -192,20 +185,23 @@ namespace Cloud
 
         void Join(int conn, Room room, object props, object nick)
         {
-            var me = new Actor { Nr = ++room.LastActor, Conn = conn, Nick = (string)nick, Props = Copy(props) };
+            var me = new Actor { Nr = ++room.LastActor, Nick = (string)nick, Props = Copy(props) };
             room.Actors.Add(me);
-            seats[conn] = (room, me);
-            Others(room, me, "enter", Player(me));
-            Joined(room, me);
+            Seat(conn, room, me);
         }
 
-        void Joined(Room room, Actor me)
+        // a new or returning player takes their seat: the others see them enter
+        void Seat(int conn, Room room, Actor me)
         {
+            me.Conn = conn;
+            me.Inactive = false;
+            seats[conn] = (room, me);
+            Others(room, me, "enter", Player(me));
             if (room.Master == 0)
             {
                 room.Master = me.Nr;
             }
-            Send(me, "joined", room.Name, me.Nr, room.Visible, Copy(room.Props), room.Actors.Select(Player).ToArray(), room.Master, room.Cached.ToArray());
+            Send(new[] { me }, "joined", room.Name, me.Nr, room.Visible, Copy(room.Props), room.Actors.Select(Player).ToArray(), room.Master, room.Cached.ToArray());
         }
 
         void Left(Room room, Actor who, bool inactive)
@@ -230,19 +226,17 @@ namespace Cloud
             return new object[] { x.Nr, x.Nick, Copy(x.Props), x.Inactive };
         }
 
-        void Others(Room room, Actor except, string kind, params object[] args)
-        {
-            foreach (Actor x in room.Actors.Where(x => x != except && !x.Inactive))
-            {
-                Send(x, kind, args);
-            }
-        }
+        void Others(Room room, Actor except, string kind, params object[] args) => Send(room.Actors.Where(x => x != except), kind, args);
 
-        void Send(Actor x, string kind, params object[] args)
+        // to the active players among them
+        void Send(IEnumerable<Actor> to, string kind, params object[] args)
         {
-            if (inboxes.TryGetValue(x.Conn, out var inbox))
+            foreach (Actor x in to.Where(x => !x.Inactive))
             {
-                inbox(kind, args);
+                if (inboxes.TryGetValue(x.Conn, out var inbox))
+                {
+                    inbox(kind, args);
+                }
             }
         }
 
@@ -251,9 +245,10 @@ namespace Cloud
             return new Dictionary<object, object>((Dictionary<object, object>)props);
         }
 
-        static void Merge(Dictionary<object, object> into, object changes)
+        // null removes a key
+        public static void Merge(Dictionary<object, object> into, object changes)
         {
-            foreach (var pair in (Dictionary<object, object>)changes)
+            foreach (var pair in ((Dictionary<object, object>)changes).ToList())
             {
                 if (pair.Value == null)
                 {

@@ -122,7 +122,7 @@ public static class PhotonNetwork
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
-        return Spawn(prefabName, (int)Call("inst", prefabName, false, Wire.Out(position), Wire.Out(rotation)), player.ID, position, rotation);
+        return Spawn(prefabName, false, position, rotation);
     }
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
@@ -132,7 +132,13 @@ public static class PhotonNetwork
             Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in this room.");
             return null;
         }
-        return Spawn(prefabName, (int)Call("inst", prefabName, true, Wire.Out(position), Wire.Out(rotation)), 0, position, rotation);
+        return Spawn(prefabName, true, position, rotation);
+    }
+
+    // the server gives the view id; a scene object has no owner
+    static GameObject Spawn(string prefabName, bool scene, Vector3 position, Quaternion rotation)
+    {
+        return Spawn(prefabName, (int)Call("inst", prefabName, scene, Wire.Out(position), Wire.Out(rotation)), scene ? 0 : player.ID, position, rotation);
     }
 
     public static void Destroy(GameObject targetGo)
@@ -272,11 +278,11 @@ public static class PhotonNetwork
                 break;
             case "roomprops":
                 var changed = new Hashtable((Dictionary<object, object>)a[0]);
-                room.CustomProperties.Merge(changed);
+                room.CustomProperties.Set(changed);
                 Runtime.Broadcast("OnPhotonCustomRoomPropertiesChanged", changed);
                 break;
             case "playerprops":
-                Player((int)a[0])?.CustomProperties.Merge(new Hashtable((Dictionary<object, object>)a[1]));
+                Player((int)a[0])?.CustomProperties.Set(new Hashtable((Dictionary<object, object>)a[1]));
                 break;
             case "nick":
                 Player((int)a[0])?.SetNick((string)a[1]);

@@ -29,20 +29,12 @@ namespace ExitGames.Client.Photon
             set => base[key] = value;
         }
 
-        // null removes a key
-        internal void Merge(Hashtable changes)
+        // merges the changes and gives them as they cross to the cloud
+        internal Dictionary<object, object> Set(Hashtable changes)
         {
-            foreach (var pair in changes.ToList())
-            {
-                if (pair.Value == null)
-                {
-                    Remove(pair.Key);
-                }
-                else
-                {
-                    base[pair.Key] = pair.Value;
-                }
-            }
+            Dictionary<object, object> sent = changes.Out();
+            Cloud.PhotonServer.Merge(this, changes);
+            return sent;
         }
 
         internal Dictionary<object, object> Out() => this.ToDictionary(pair => pair.Key, pair => Wire.Out(pair.Value));
@@ -169,9 +161,7 @@ public class PhotonPlayer
 
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
-        var sent = propertiesToSet.Out();
-        CustomProperties.Merge(propertiesToSet);
-        PhotonNetwork.Call("playerprops", ID, sent);
+        PhotonNetwork.Call("playerprops", ID, CustomProperties.Set(propertiesToSet));
     }
 
     internal void SetNick(string name) => nickName = name;
@@ -196,9 +186,7 @@ public class Room
 
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
-        var sent = propertiesToSet.Out();
-        CustomProperties.Merge(propertiesToSet);
-        PhotonNetwork.Call("roomprops", sent);
+        PhotonNetwork.Call("roomprops", CustomProperties.Set(propertiesToSet));
         Runtime.Broadcast("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
     }
 }

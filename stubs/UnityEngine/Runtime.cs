@@ -106,22 +106,16 @@ namespace UnityEngine
             }
         }
 
-        // SendMessage to every script on an object, or to every active script
+        // SendMessage to every script on an object, or with no object to every active script
         internal static void Send(GameObject go, string method, params object[] args)
         {
-            foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
+            foreach (MonoBehaviour b in go?.components.OfType<MonoBehaviour>().ToList() ?? Behaviours())
             {
                 Call(b, method, args);
             }
         }
 
-        internal static void Broadcast(string method, params object[] args)
-        {
-            foreach (MonoBehaviour b in Behaviours())
-            {
-                Call(b, method, args);
-            }
-        }
+        internal static void Broadcast(string method, params object[] args) => Send(null, method, args);
 
         internal static MethodInfo Method(Type type, string name)
         {
