@@ -5,10 +5,7 @@ public class ChannelTests
     [Fact]
     public void PrivateChannelBringsTwoPlayersTogetherAndBackLeadsToMain()
     {
-        using var phones = new Phones("alice", "bob", "carol");
-        phones.SignUp("alice");
-        phones.SignUp("bob");
-        phones.SignUp("carol");
+        using Phones phones = Phones.SignedUp("alice", "bob", "carol");
         phones.Run("alice click Private Channel", "alice type ChannelName den", "alice click Join", "wait 0.5");
         Assert.Contains("text Game Message: Joined den channel succesful.", phones.Screen("alice"));
         phones.Run("bob click Private Channel", "bob type ChannelName den", "bob click Join", "wait 0.5");
@@ -32,9 +29,7 @@ public class ChannelTests
     [Fact]
     public void RandomChannelLeavesAndJoinsAVisibleRoom()
     {
-        using var phones = new Phones("alice", "bob");
-        phones.SignUp("alice");
-        phones.SignUp("bob");
+        using Phones phones = Phones.SignedUp("alice", "bob");
         string output = phones.Output("bob click Random Channel", "wait 0.5", "bob screen");
         Assert.Contains("bob   text Game Message: Joined channel succesful.", output);
 

@@ -8,8 +8,7 @@ public class ErrorTests
     [Fact]
     public void LostConnectionInARoomShowsFailedToConnect()
     {
-        using var phones = new Phones("alice");
-        phones.SignUp("alice");
+        using Phones phones = Phones.SignedUp("alice");
         phones.Run("alice offline", "wait 0.2");
         Assert.Contains("text Error Message: Failed to connect to server.", phones.Screen("alice"));
     }

@@ -19,8 +19,7 @@ public class LobbyTests
     [Fact]
     public void InventoryBuysAndSelectsWhatThePointsAllow()
     {
-        using var phones = new Phones("alice");
-        phones.SignUp("alice");
+        using Phones phones = Phones.SignedUp("alice");
         phones.Run("alice click Inventory");
         string screen = phones.Screen("alice");
         Assert.Contains("text Player Name: alice", screen);

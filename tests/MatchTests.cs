@@ -42,9 +42,9 @@ public class MatchTests
         string carol = phones.Screen("carol");
         Assert.Contains("button Another Player", carol);
         Assert.Contains("followed", carol);
-        int count = carol.Split('\n').Count(line => line.Contains("character "));
+        int count = Phones.Characters(carol).Length;
         Assert.InRange(count, 20, 42);
-        Assert.Equal(count, phones.Screen("alice").Split('\n').Count(line => line.Contains("character ")));
+        Assert.Equal(count, Phones.Characters(phones.Screen("alice")).Length);
     }
 
     [Fact]

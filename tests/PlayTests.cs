@@ -50,7 +50,7 @@ public class PlayTests
     public void KilledPlayerWatchesFromTheLobbyAndSwitchesTheWatchedPlayer()
     {
         using Phones phones = Phones.Playing("alice", "bob", "carol");
-        float[] alice = phones.Followed("alice"), carol = phones.Followed("carol");
+        float[] alice = phones.Followed("alice");
         phones.WalkTo("bob", alice);
         phones.Run("bob stick 0 0", "wait 1", "bob click Attack", "wait 1.5");
         string screen = phones.Screen("alice");
