@@ -9,7 +9,7 @@ namespace GoogleMobileAds
     public static class AdScreen
     {
         // the ad unit's reward
-        public static double RewardAmount = 10;
+        public const double RewardAmount = 10;
 
         public static bool Showing => Api.RewardBasedVideoAd.Instance.showing;
 
