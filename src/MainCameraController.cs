@@ -132,8 +132,11 @@ public class MainCameraController : MonoBehaviour
         string name = target.gameObject.GetComponent<PhotonView>().owner.NickName;
 
         GameObject[] allCharacter = GameObject.FindGameObjectsWithTag("Character");
-        for (int i = 0; i < allCharacter.Length; i++)
+        // start after the current target, so every alive player takes a turn
+        int current = System.Array.IndexOf(allCharacter, target);
+        for (int n = 1; n <= allCharacter.Length; n++)
         {
+            int i = (current + n) % allCharacter.Length;
             CharacterController cc = allCharacter[i].gameObject.GetComponent<CharacterController>();
             if (!cc.isNpc && !cc.isDead)
             {

@@ -136,7 +136,7 @@ public class Timer : Photon.PunBehaviour
                 {
                     if (player.CustomProperties.TryGetValue("playerAlive", out object _))
                     {
-                        player.CustomProperties["playerAlive"] = false;
+                        player.SetCustomProperties(new Hashtable() { { "playerAlive", false } });
                     }
                 }
 

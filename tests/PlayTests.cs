@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -41,23 +42,33 @@ public class PlayTests
     [Fact]
     public void RoundClockRunningOutIsADraw()
     {
-        using Phones phones = Phones.Playing("alice", "bob");
+        using Phones phones = Phones.Playing("alice", "bob", "carol");
         phones.Run("wait 181");
         Assert.Contains("text Winner Name: Draw game", phones.Screen("bob"));
+
+        // the master counted everyone out for all: the next round counts only its own players
+        phones.Run("alice quit", "bob click Winner OK", "carol click Winner OK", "bob click Ready", "carol click Ready", "wait 10.5");
+        Assert.Contains("text Alive: Alive : 2", phones.Screen("bob"));
     }
 
     [Fact]
     public void KilledPlayerWatchesFromTheLobbyAndSwitchesTheWatchedPlayer()
     {
-        using Phones phones = Phones.Playing("alice", "bob", "carol");
+        using Phones phones = Phones.Playing("alice", "bob", "carol", "dave");
         float[] alice = phones.Followed("alice");
         phones.WalkTo("bob", alice);
         phones.Run("bob stick 0 0", "wait 1", "bob click Attack", "wait 1.5");
         string screen = phones.Screen("alice");
         Assert.Contains("button Another Player", screen);
-        float[] watched = phones.Followed("alice");
-        phones.Run("alice click Another Player", "wait 0.1");
-        Assert.NotEqual(watched, phones.Followed("alice"));
+
+        // each of the three alive players in turn
+        var watched = new HashSet<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            watched.Add(string.Join(" ", phones.Followed("alice")));
+            phones.Run("alice click Another Player", "wait 0.1");
+        }
+        Assert.Equal(3, watched.Count);
     }
 
     [Fact]
