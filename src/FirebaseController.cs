@@ -134,7 +134,8 @@ public class FirebaseController : MonoBehaviour {
 
         DataSnapshot snapshot = task.Result;
         string json = JsonUtility.ToJson(user);
-        mDatabaseRef.Child("users").Child(firebaseUser.UserId).SetRawJsonValueAsync(json);
+        var setTask = mDatabaseRef.Child("users").Child(firebaseUser.UserId).SetRawJsonValueAsync(json);
+        yield return WaitTask(setTask);
 
         callback();
     }

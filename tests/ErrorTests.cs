@@ -23,6 +23,17 @@ public class ErrorTests
     }
 
     [Fact]
+    public void PointsThatCannotBeSavedShowTheUnexpectedError()
+    {
+        using Phones phones = Phones.Playing("alice", "bob");
+        // bob's seat goes after 30 s and the round ends 1 s later: alice's points are read in that frame and
+        // written in the next, and she goes offline between the two
+        phones.Run("bob quit", "wait 30.97", "alice offline", "wait 0.5");
+        Assert.Contains("text Winner Name: alice", phones.Screen("alice"));
+        Assert.Contains("text Error Message: Sorry, An unexpected error occurred.", phones.Screen("alice"));
+    }
+
+    [Fact]
     public void ErrorOkClosesTheApp()
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
