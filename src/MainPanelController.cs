@@ -56,7 +56,7 @@ public class MainPanelController : MonoBehaviour
                 {"playerAlive", true}
             };
             PhotonNetwork.player.SetCustomProperties(props);
-            if (CheckPlayersReadyAndStart())
+            if (FindObjectOfType<RoundManager>().GetRoundState() == RoundManager.RoundState.waitForPlayer && CheckPlayersReadyAndStart())
             {
                 FindObjectOfType<RoundManager>().SetRoundState(RoundManager.RoundState.startCountDown);
                 FindObjectOfType<Timer>().SetTimer(10, Timer.ExcuteFunctionNames.startRound);
@@ -184,7 +184,7 @@ public class MainPanelController : MonoBehaviour
         int playerCount = 0;
         foreach (PhotonPlayer player in PhotonNetwork.playerList)
         {
-            if (player.CustomProperties.TryGetValue("isPlayerReady", out object isPlayerReady))
+            if (!player.IsInactive && player.CustomProperties.TryGetValue("isPlayerReady", out object isPlayerReady))
             {
                 if ((bool) isPlayerReady)
                 {
@@ -194,7 +194,8 @@ public class MainPanelController : MonoBehaviour
         }
 
         RoundManager.RoundState roundState = FindObjectOfType<RoundManager>().GetRoundState();
-        if (roundState == RoundManager.RoundState.waitForPlayer && playerCount > 1)
+        // during the countdown it tells whether enough players stay ready
+        if ((roundState == RoundManager.RoundState.waitForPlayer || roundState == RoundManager.RoundState.startCountDown) && playerCount > 1)
         {
             return true;
         }

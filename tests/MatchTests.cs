@@ -6,17 +6,22 @@ public class MatchTests
     [Fact]
     public void TwoReadyCountDownAndACancelStopsItForAll()
     {
-        using Phones phones = Phones.SignedUp("alice", "bob");
+        using Phones phones = Phones.SignedUp("alice", "bob", "carol");
         phones.Run("alice click Ready", "wait 0.5");
         Assert.Contains("text Game Message: Wait for player..", phones.Screen("alice"));
 
-        phones.Run("bob click Ready", "wait 2.5");
+        phones.Run("bob click Ready", "carol click Ready", "wait 2.5");
         foreach (string name in new[] { "alice", "bob" })
         {
             string screen = phones.Screen(name);
             Assert.Contains("text Game Message: Match startest in..", screen);
             Assert.Contains("text Timer Text: 8", screen);
         }
+
+        // one of three cancels: two stay ready and the countdown goes on
+        phones.Run("carol click Ready", "wait 0.5");
+        Assert.Contains("button Ready: Ready", phones.Screen("carol"));
+        Assert.Contains("text Timer Text: 7", phones.Screen("alice"));
 
         phones.Run("alice click Ready", "wait 0.5");
         string bob = phones.Screen("bob");
@@ -50,8 +55,10 @@ public class MatchTests
     [Fact]
     public void ReadyPlayerWhoQuitsDuringTheCountdownStopsTheStart()
     {
-        using Phones phones = Phones.SignedUp("alice", "bob");
-        phones.Run("alice click Ready", "bob click Ready", "wait 1", "bob quit", "wait 0.5");
+        using Phones phones = Phones.SignedUp("alice", "bob", "carol");
+        phones.Run("alice click Ready", "bob click Ready", "carol click Ready", "wait 1", "carol quit", "wait 0.5");
+        Assert.Contains("text Game Message: Match startest in..", phones.Screen("alice"));
+        phones.Run("bob quit", "wait 0.5");
         Assert.Contains("text Game Message: Canceled start game by another player", phones.Screen("alice"));
         phones.Run("wait 10");
         Assert.DoesNotContain("character", phones.Screen("alice"));
