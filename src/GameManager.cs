@@ -70,21 +70,21 @@ public class GameManager : Photon.PunBehaviour
         // 정상적인 입장.
         else
         {
-            if (roomName != string.Empty)
+            if (roomName != string.Empty && !isFailedJoinRoom)
             {
                 FindObjectOfType<GameMessageController>().ShowMessageOnSetTime("Joined " + roomName + " channel succesful.", 3f);
             }
             else if (isFailedJoinRoom)
             {
                 FindObjectOfType<GameMessageController>().ShowMessageOnSetTime("Failed to join " + roomName + " channel. join to random channel.", 3f);
-                roomName = null;
+                roomName = string.Empty;
                 isFailedJoinRoom = false;
             }
             else
             {
                 FindObjectOfType<GameMessageController>().ShowMessageOnSetTime("Joined channel succesful.", 3f);
             }
-            roomName = null;
+            roomName = string.Empty;
         }
 
         // IsMasterClient

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class ChannelTests
@@ -36,5 +37,15 @@ public class ChannelTests
         // back in alice's room
         phones.Run("alice click Ready", "bob click Ready", "wait 0.5");
         Assert.Contains("text Game Message: Match startest in..", phones.Screen("alice"));
+    }
+
+    [Fact]
+    public void FullPrivateChannelSendsTheEleventhToARandomOne()
+    {
+        string[] names = Enumerable.Range(1, 11).Select(i => "p" + i).ToArray();
+        using Phones phones = Phones.SignedUp(names);
+        phones.Run(names.SelectMany(name => new[] { name + " click Private Channel", name + " type ChannelName den", name + " click Join" }).ToArray());
+        phones.Run("wait 0.5");
+        Assert.Contains("text Game Message: Failed to join den channel. join to random channel.", phones.Screen("p11"));
     }
 }
