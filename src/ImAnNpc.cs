@@ -135,13 +135,30 @@ public class ImAnNpc : MonoBehaviour
         });
     }
 
+    // errors from any thread show on the main thread
+    void Update()
+    {
+        lock (threadedLogs)
+        {
+            if (threadedLogs.Count == 0)
+            {
+                return;
+            }
+            threadedLogs.Clear();
+        }
+        FindObjectOfType<GameInterfaceController>().ShowError("Sorry, An unexpected error occurred.");
+    }
+
     void CaptureLogThread(string condition, string stacktrace, LogType type)
     {
         Log captureLog = new Log() { condition = condition, stacktrace = stacktrace, logType = (_LogType)type };
 
         if (type == LogType.Error || type == LogType.Exception)
         {
-            FindObjectOfType<GameInterfaceController>().ShowError("Sorry, An unexpected error occurred.");
+            lock (threadedLogs)
+            {
+                threadedLogs.Add(captureLog);
+            }
         }
     }
 
