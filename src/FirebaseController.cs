@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Firebase;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Unity.Editor;
 
 [System.Serializable]
 public class User
@@ -22,10 +23,10 @@ public class FirebaseController : MonoBehaviour {
 
     public void Start()
     {
-        global::Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, "https://game-database.example/");
-        global::Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorP12FileName(FirebaseApp.DefaultInstance, "service-account.p12");
-        global::Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorServiceAccountEmail(FirebaseApp.DefaultInstance, "service-account@game-database.example");
-        global::Firebase.Unity.Editor.FirebaseEditorExtensions.SetEditorP12Password(FirebaseApp.DefaultInstance, "<P12_PASSWORD>");
+        FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://game-database.example/");
+        FirebaseApp.DefaultInstance.SetEditorP12FileName("service-account.p12");
+        FirebaseApp.DefaultInstance.SetEditorServiceAccountEmail("service-account@game-database.example");
+        FirebaseApp.DefaultInstance.SetEditorP12Password("<P12_PASSWORD>");
     }
 
     // 점검 정보 불러오기

@@ -26,19 +26,19 @@ namespace Firebase.Unity.Editor
     // the editor's connection settings: the database here is the cloud's
     public static class FirebaseEditorExtensions
     {
-        public static void SetEditorDatabaseUrl(FirebaseApp app, string url)
+        public static void SetEditorDatabaseUrl(this FirebaseApp app, string url)
         {
         }
 
-        public static void SetEditorP12FileName(FirebaseApp app, string fileName)
+        public static void SetEditorP12FileName(this FirebaseApp app, string fileName)
         {
         }
 
-        public static void SetEditorServiceAccountEmail(FirebaseApp app, string email)
+        public static void SetEditorServiceAccountEmail(this FirebaseApp app, string email)
         {
         }
 
-        public static void SetEditorP12Password(FirebaseApp app, string password)
+        public static void SetEditorP12Password(this FirebaseApp app, string password)
         {
         }
     }
