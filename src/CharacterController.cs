@@ -46,7 +46,7 @@ public class CharacterController : MonoBehaviour
         if (isDead)
             return;
 
-        if (!isNpc && MainCameraController.cameraMode == MainCameraController.CameraMode.Spectator && !playerName.gameObject.GetActive() && photonView.owner != null)
+        if (!isNpc && MainCameraController.cameraMode == MainCameraController.CameraMode.Spectator && !playerName.gameObject.activeSelf && photonView.owner != null)
         {
             playerName.gameObject.SetActive(true);
             playerName.gameObject.transform.position += new Vector3(0, 1f, 0);

@@ -51,19 +51,19 @@ public class GameInterfaceController : MonoBehaviour
 
     public string GetCurrentInterface()
     {
-        if (loading.gameObject.GetActive())
+        if (loading.gameObject.activeSelf)
         {
             return loading.gameObject.name;
         }
-        else if (lobby.gameObject.GetActive())
+        else if (lobby.gameObject.activeSelf)
         {
             return lobby.gameObject.name;
         }
-        else if (inGame.gameObject.GetActive())
+        else if (inGame.gameObject.activeSelf)
         {
             return inGame.gameObject.name;
         }
-        else if (error.gameObject.GetActive())
+        else if (error.gameObject.activeSelf)
         {
             return error.gameObject.name;
         }

@@ -89,7 +89,7 @@ public class ImAnNpc : MonoBehaviour
             else { exist = false; }
         });
 
-        if (!mainCamera.gameObject.GetActive())
+        if (!mainCamera.gameObject.activeSelf)
         {
             mainCamera.gameObject.SetActive(true);
         }

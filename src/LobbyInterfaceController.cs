@@ -45,19 +45,19 @@ public class LobbyInterfaceController : MonoBehaviour
 
     public string GetCurrentInterface()
     {
-        if (inventroy.gameObject.GetActive())
+        if (inventroy.gameObject.activeSelf)
         {
             return inventroy.gameObject.name;
         }
-        else if (signUp.gameObject.GetActive())
+        else if (signUp.gameObject.activeSelf)
         {
             return signUp.gameObject.name;
         }
-        else if (main.gameObject.GetActive())
+        else if (main.gameObject.activeSelf)
         {
             return main.gameObject.name;
         }
-        else if (privateChannel.gameObject.GetActive())
+        else if (privateChannel.gameObject.activeSelf)
         {
             return privateChannel.gameObject.name;
         }

@@ -71,8 +71,6 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
 
-        public bool GetActive() => activeSelf;
-
         public void SetActive(bool value)
         {
             if (activeSelf != value)
