@@ -105,7 +105,7 @@ public class CharacterController : MonoBehaviour
             photonView.RPC("RebindAnimator", PhotonTargets.All);
             npcState = UnityEngine.Random.Range(0, 2);
 
-            if (npcState == 0)
+            if (npcState == (int)AnimationState.Move)
             {
                 int isIdle = UnityEngine.Random.Range(0, 2);
                 if (isIdle != 0)
