@@ -133,7 +133,6 @@ public class FirebaseController : MonoBehaviour {
         Task<DataSnapshot> task = mDatabaseRef.Child("users").GetValueAsync();
         yield return WaitTask(task);
 
-        DataSnapshot snapshot = task.Result;
         string json = JsonUtility.ToJson(user);
         var setTask = mDatabaseRef.Child("users").Child(firebaseUser.UserId).SetRawJsonValueAsync(json);
         yield return WaitTask(setTask);

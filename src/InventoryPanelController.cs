@@ -32,7 +32,6 @@ public class InventoryPanelController : MonoBehaviour
             CharacterViewController characterView = characterViewObjects[i];
             characterView.selectButton.interactable = true;
             characterView.selectButton.onClick.RemoveAllListeners();
-            CharacterName characterName = characterView.Name;
             if (user.hasCharacters.Exists(item => item == characterView.Name))
             {
                 SetSelectButtonSelectState(characterView);

@@ -82,7 +82,7 @@ public class RoundManager : MonoBehaviour
             if ((bool)isPlayerReady)
             {
                 // check player's current selected character and build
-                InventoryPanelController.CharacterName currentCharacterName = (((InventoryPanelController.CharacterName)FindObjectOfType<PlayerInfo>().user.currentCharacter));
+                InventoryPanelController.CharacterName currentCharacterName = (InventoryPanelController.CharacterName)FindObjectOfType<PlayerInfo>().user.currentCharacter;
                 player = FindObjectOfType<CharacterBuilder>().BuildPlayerCharacterOnServer(currentCharacterName.ToString());
                 player.GetComponent<PhotonView>().owner.NickName = FindObjectOfType<PlayerInfo>().user.playerName;
                 // set main camera

@@ -47,8 +47,8 @@ public class Timer : Photon.PunBehaviour
     {
         if (storedDuration != 0 && storedStartTime != 0)
         {
-            int elapseTime = ((PhotonNetwork.ServerTimestamp - storedStartTime) / 1000);
-            int timeLeft = (int) storedDuration - elapseTime;
+            int elapseTime = (PhotonNetwork.ServerTimestamp - storedStartTime) / 1000;
+            int timeLeft = storedDuration - elapseTime;
 
             ShowTime(timeLeft);
 
